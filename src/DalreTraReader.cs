@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Text;
 using iTextSharp.text.pdf;
-using iTextSharp.text.pdf.parser;
 using iTextSharp.text;
 
 namespace DalreTra
@@ -111,6 +110,7 @@ namespace DalreTra
         public bool Debug()
         {
             String tmp_text = Path.Combine(System.IO.Path.GetTempPath(), @"Sage/Paie i7", Path.GetFileName(fileName));
+            Directory.CreateDirectory(Path.GetDirectoryName(tmp_text));
             using (StreamWriter w = new StreamWriter(tmp_text, false))
             {
                 foreach (var oWord in wordsList)
@@ -126,7 +126,7 @@ namespace DalreTra
         /// Resolves an indirect reference and returns the raw bytes of the stream, or the bytes
         /// gathered from an array. Any other object type gives an empty array.
         /// </summary>
-        private static byte[] GetBytesFromIndirectObject(PRIndirectReference objIndirect)
+        private static byte[] GetBytesFromIndirectObject(PrIndirectReference objIndirect)
         {
             byte[] objResult = new byte[0];
 
@@ -136,12 +136,12 @@ namespace DalreTra
             if (dctPdfObject.Type == PdfObject.INDIRECT)
             {
                 // handle indirect references
-                objResult = GetBytesFromIndirectObject((PRIndirectReference)dctPdfObject);
+                objResult = GetBytesFromIndirectObject((PrIndirectReference)dctPdfObject);
             }
             else if (dctPdfObject.Type == PdfObject.STREAM)
             {
                 // handle streams (i.e /Contents)
-                objResult = GetBytesFromStream((PRStream)PdfReader.GetPdfObject(dctPdfObject));
+                objResult = GetBytesFromStream((PrStream)PdfReader.GetPdfObject(dctPdfObject));
             }
             else if (dctPdfObject.Type == PdfObject.ARRAY)
             {
@@ -154,7 +154,7 @@ namespace DalreTra
         }
 
 
-        private static byte[] GetBytesFromStream(PRStream objStream)
+        private static byte[] GetBytesFromStream(PrStream objStream)
         {
             return PdfReader.GetStreamBytes(objStream);
         }
@@ -170,7 +170,7 @@ namespace DalreTra
             var msResult = new MemoryStream();
 
 
-            System.util.ListIterator itItem = objArray.GetListIterator();
+            System.util.ListIterator<PdfObject> itItem = objArray.GetListIterator();
 
             // loop through the elements
 
@@ -180,12 +180,12 @@ namespace DalreTra
                 if (dctPdfObject.Type == PdfObject.INDIRECT)
                 {
                     // handle indirect references
-                    objResult = GetBytesFromIndirectObject((PRIndirectReference)dctPdfObject);
+                    objResult = GetBytesFromIndirectObject((PrIndirectReference)dctPdfObject);
                 }
                 else if (dctPdfObject.Type == PdfObject.STREAM)
                 {
                     // handle streams (i.e /Contents)
-                    objResult = GetBytesFromStream((PRStream)PdfReader.GetPdfObject(dctPdfObject));
+                    objResult = GetBytesFromStream((PrStream)PdfReader.GetPdfObject(dctPdfObject));
                 }
                 else if (dctPdfObject.Type == PdfObject.ARRAY)
                 {

@@ -2,7 +2,6 @@ using System;
 using iTextSharp.text;
 using System.Runtime.InteropServices;
 using iTextSharp.text.pdf;
-using iTextSharp.text.pdf.parser;
 using System.Runtime.CompilerServices;
 
 
