@@ -261,7 +261,7 @@ namespace DalreTra
             if (state.gss.Peek().currentTransformMatrix != null)
             {
                 TextMatrix tmNew = state.gss.Peek().currentTransformMatrix;
-                state.tm = tmNew.Multiply(state.tm);
+                state.tm = state.tm.Multiply(tmNew);
             }
 
             // The font metrics are rescaled to units per 1000 of the font size. A font size of

@@ -165,5 +165,21 @@ namespace DalreTra.Tests
             LorraTra.ValueAt(pdf, 500, 1370, 520, 1390, out value);
             Assert.Equal("Netpayer", value);
         }
+
+        [Fact]
+        public void ValueAt_FindsAWordUnderAScalingTransformWhereItIsDrawn()
+        {
+            String pdf = WritePdf(PageSize.A4, (cb, helvetica, courier) =>
+            {
+                cb.SaveState();
+                cb.ConcatCtm(0.5f, 0, 0, 0.5f, 0, 0);
+                ShowText(cb, helvetica, 20, 400, 800, "Scaled");
+                cb.RestoreState();
+            });
+            String value;
+
+            LorraTra.ValueAt(pdf, 500, 1120, 520, 1140, out value);
+            Assert.Equal("Scaled", value);
+        }
     }
 }
