@@ -20,14 +20,20 @@ namespace DalreTra
         private bool Merge(String fileToMerge)
         {
             PdfReader oReader = new PdfReader(fileToMerge);
-            // Consolidates named destinations on the reader before its pages are imported into the
-            // copy.
-            oReader.ConsolidateNamedDestinations();
-            for (int i = 1; i <= oReader.NumberOfPages; i++)
+            try
             {
-                writer.AddPage(writer.GetImportedPage(oReader, i));
+                // Consolidates named destinations on the reader before its pages are imported into
+                // the copy.
+                oReader.ConsolidateNamedDestinations();
+                for (int i = 1; i <= oReader.NumberOfPages; i++)
+                {
+                    writer.AddPage(writer.GetImportedPage(oReader, i));
+                }
             }
-            oReader.Close();
+            finally
+            {
+                oReader.Close();
+            }
 
             return true;
         }

@@ -47,12 +47,11 @@ namespace DalreTra
         public bool ValueExists(String valueToSearch)
         {
             bool bExists = false;
+            // Normalized once: a second pass turns a replaced character into '?'.
+            valueToSearch = ReformatString(valueToSearch);
 
             foreach (var oWord in wordsList)
             {
-                // Normalizing an already normalized value gives the same result again, so
-                // repeating this for every word does not change the outcome.
-                valueToSearch = ReformatString(valueToSearch);
                 String strCompare = ReformatString((String)oWord.Value);
 
                 bExists |= (strCompare.Trim().Equals(valueToSearch, StringComparison.InvariantCultureIgnoreCase));
@@ -88,12 +87,12 @@ namespace DalreTra
         public bool ValueAtIs(float ulx, float uly, float brx, float bry, String value)
         {
             bool bExists = false;
+            value = ReformatString(value);
 
             foreach (var oWord in wordsList)
             {
                 if (oWord.Coords.Left.IsInRange(ulx - delta, brx + delta) && oWord.Coords.Top.IsInRange(uly - delta, bry + delta))
                 {
-                    value = ReformatString(value);
                     String result = ReformatString((String)oWord.Value);
 
                     bExists = bExists || (result.Trim().Equals(value, StringComparison.InvariantCultureIgnoreCase));

@@ -19,7 +19,7 @@ namespace DalreTra
 
         /// <summary>
         /// Reads every word of every page, in content order, with its position. The file is closed
-        /// again before the constructor returns.
+        /// again before the constructor returns, also when reading it fails.
         /// </summary>
         public DalreTraReader(String pdfFileName)
         {
@@ -27,21 +27,27 @@ namespace DalreTra
             wordsList = new List<DalreTraWord>();
 
             PdfReader oReader = new PdfReader(pdfFileName);
-            for (int i = 1; i <= oReader.NumberOfPages; i++)
+            try
             {
-                PdfDictionary page = oReader.GetPageN(i);
-                PdfObject contents = page.Get(PdfName.Contents);
-                PdfNumber userUnit = page.GetAsNumber(PdfName.Userunit);
+                for (int i = 1; i <= oReader.NumberOfPages; i++)
+                {
+                    PdfDictionary page = oReader.GetPageN(i);
+                    PdfObject contents = page.Get(PdfName.Contents);
+                    PdfNumber userUnit = page.GetAsNumber(PdfName.Userunit);
 
-                ParseState state = new ParseState();
-                state.reader = oReader;
-                state.userUnit = userUnit == null ? 1 : userUnit.FloatValue;
-                state.gss = new Stack<GraphicsState>();
-                state.gss.Push(new GraphicsState());
+                    ParseState state = new ParseState();
+                    state.reader = oReader;
+                    state.userUnit = userUnit == null ? 1 : userUnit.FloatValue;
+                    state.gss = new Stack<GraphicsState>();
+                    state.gss.Push(new GraphicsState());
 
-                ParseContent(ref state, page.GetAsDict(PdfName.Resources), contents.IsArray() ? GetBytesFromArray((PdfArray)contents) : GetBytesFromIndirectObject((PrIndirectReference)contents));
+                    ParseContent(ref state, page.GetAsDict(PdfName.Resources), contents.IsArray() ? GetBytesFromArray((PdfArray)contents) : GetBytesFromIndirectObject((PrIndirectReference)contents));
+                }
             }
-            oReader.Close();
+            finally
+            {
+                oReader.Close();
+            }
         }
 
         /// <summary>

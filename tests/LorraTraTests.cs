@@ -41,7 +41,7 @@ namespace DalreTra.Tests
             return WritePdf(PageSize.A4, (cb, helvetica, courier) =>
             {
                 ShowText(cb, helvetica, 10, 200, 400, "Plain");
-                ShowText(cb, helvetica, 10, 100, 700, "Net à payer");
+                ShowText(cb, helvetica, 10, 100, 700, "Net à payer £");
             });
         }
 
@@ -50,7 +50,7 @@ namespace DalreTra.Tests
         {
             String pdf = WritePlain();
 
-            Assert.True(LorraTra.ValueExists(pdf, "  net   à PAYER "));
+            Assert.True(LorraTra.ValueExists(pdf, "  net   à PAYER  £ "));
             Assert.False(LorraTra.ValueExists(pdf, "Net payer"));
         }
 
@@ -75,7 +75,9 @@ namespace DalreTra.Tests
             String pdf = WritePlain();
 
             Assert.True(LorraTra.ValueAtIs(pdf, 500, 1120, 520, 1140, "plain"));
-            Assert.False(LorraTra.ValueAtIs(pdf, 500, 1120, 520, 1140, "Net à payer"));
+            Assert.False(LorraTra.ValueAtIs(pdf, 500, 1120, 520, 1140, "Net à payer £"));
+            // Both words lie in this area, and the value stays as it was normalized for the first.
+            Assert.True(LorraTra.ValueAtIs(pdf, 0, 0, 600, 1200, "net à payer £"));
         }
 
         [Fact]
@@ -95,7 +97,7 @@ namespace DalreTra.Tests
             }
 
             String[] debugFiles = Directory.GetFiles(temp, Path.GetFileName(pdf), SearchOption.AllDirectories);
-            Assert.Equal(new[] { "Text Plain : - X : 508 - Y : 1127.62", "Text Net à payer : - X : 254 - Y : 365.62" }, File.ReadAllLines(Assert.Single(debugFiles)));
+            Assert.Equal(new[] { "Text Plain : - X : 508 - Y : 1127.62", "Text Net à payer £ : - X : 254 - Y : 365.62" }, File.ReadAllLines(Assert.Single(debugFiles)));
         }
 
         [Fact]
