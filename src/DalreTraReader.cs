@@ -52,7 +52,7 @@ namespace DalreTra
 
             foreach (var oWord in wordsList)
             {
-                String strCompare = ReformatString((String)oWord.Value);
+                String strCompare = ReformatString(oWord.Value);
 
                 bExists |= (strCompare.Trim().Equals(valueToSearch, StringComparison.InvariantCultureIgnoreCase));
             }
@@ -93,7 +93,7 @@ namespace DalreTra
             {
                 if (oWord.Coords.Left.IsInRange(ulx - delta, brx + delta) && oWord.Coords.Top.IsInRange(uly - delta, bry + delta))
                 {
-                    String result = ReformatString((String)oWord.Value);
+                    String result = ReformatString(oWord.Value);
 
                     bExists = bExists || (result.Trim().Equals(value, StringComparison.InvariantCultureIgnoreCase));
                 }
@@ -175,7 +175,7 @@ namespace DalreTra
 
             while (itItem.HasNext())
             {
-                var dctPdfObject = (PdfObject)itItem.Next();
+                var dctPdfObject = itItem.Next();
                 if (dctPdfObject.Type == PdfObject.INDIRECT)
                 {
                     // handle indirect references
@@ -221,7 +221,7 @@ namespace DalreTra
         private static Boolean IsMonospaced(ref ParseState state)
         {
             int glyphWidth = 0;
-            int[] widths = (state.gss.Peek().font as BaseFont).Widths;
+            int[] widths = state.gss.Peek().font.Widths;
             foreach (int width in widths)
             {
                 if (width != 0)
@@ -265,10 +265,10 @@ namespace DalreTra
 
             // The font metrics are rescaled to units per 1000 of the font size. A font size of
             // zero would make these values divide by zero.
-            Single bboxTop = (state.gss.Peek().font as BaseFont).GetFontDescriptor(BaseFont.BBOXURY, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
-            Single bboxBottom = (state.gss.Peek().font as BaseFont).GetFontDescriptor(BaseFont.BBOXLLY, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
-            Single ascent = (state.gss.Peek().font as BaseFont).GetFontDescriptor(BaseFont.ASCENT, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
-            Single descent = (state.gss.Peek().font as BaseFont).GetFontDescriptor(BaseFont.DESCENT, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
+            Single bboxTop = state.gss.Peek().font.GetFontDescriptor(BaseFont.BBOXURY, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
+            Single bboxBottom = state.gss.Peek().font.GetFontDescriptor(BaseFont.BBOXLLY, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
+            Single ascent = state.gss.Peek().font.GetFontDescriptor(BaseFont.ASCENT, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
+            Single descent = state.gss.Peek().font.GetFontDescriptor(BaseFont.DESCENT, state.gss.Peek().fontSize) * 1000 / state.gss.Peek().fontSize;
 
             Single max = Math.Max(bboxTop, ascent);
             Single min = Math.Min(bboxBottom, descent);
