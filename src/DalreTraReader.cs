@@ -259,8 +259,7 @@ namespace DalreTra
 
             if (state.gss.Peek().currentTransformMatrix != null)
             {
-                TextMatrix tmNew = state.gss.Peek().currentTransformMatrix;
-                state.tm = state.tm.Multiply(tmNew);
+                state.tm = state.tm.Multiply(state.gss.Peek().currentTransformMatrix);
             }
 
             // The font metrics are rescaled to units per 1000 of the font size. A font size of

@@ -47,7 +47,7 @@ namespace DalreTra
         /// </summary>
         public static bool Merge(uint arraySize, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0, ArraySubType = UnmanagedType.BStr)] String[] filesToMerge, [MarshalAs(UnmanagedType.BStr)] String mergedFile)
         {
-            DalreTraMerge oDalreTraMerge = new DalreTraMerge(mergedFile, filesToMerge);
+            new DalreTraMerge(mergedFile, filesToMerge);
 
             return true;
         }
